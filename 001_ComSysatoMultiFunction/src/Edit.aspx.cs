@@ -1,0 +1,14 @@
+using System;
+using DotNetNuke.UI.Skins;
+
+namespace Com.Sysato.MultiFunction {
+    /// <summary>
+    /// Layout for editing pages; inherits all rendering from the platform's Skin base class.
+    /// </summary>
+    public class Edit : Skin
+    {
+        protected void Page_Load(object sender, EventArgs e)
+        {
+        }
+    }
+}

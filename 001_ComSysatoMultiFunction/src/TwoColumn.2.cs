@@ -1,0 +1,11 @@
+using DotNetNuke.Framework;
+
+namespace Com.Sysato.MultiFunction
+{
+	/// <summary>
+	/// Adds nothing of its own; SkinBase's Page_Load registers jQuery and the lightbox.
+	/// </summary>
+	public class TwoColumn : SkinBase
+	{				
+	}
+}

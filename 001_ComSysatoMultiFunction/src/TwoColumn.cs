@@ -1,0 +1,9 @@
+namespace Com.Sysato.MultiFunction
+{
+    /// <summary>
+    /// Carries only the base scripts.
+    /// </summary>
+    public class TwoColumn : SkinBase
+    {
+    }
+}
