@@ -3,7 +3,7 @@ namespace Com.Sysato.MultiFunction
     /// <summary>
     /// Carries only the base scripts.
     /// </summary>
-    public class Home : SkinBase
+    public partial class Home : SkinBase
     {
     }
 }

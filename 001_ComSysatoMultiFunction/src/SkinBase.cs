@@ -18,8 +18,8 @@ namespace Com.Sysato.MultiFunction {
             ClientResourceManager.RegisterScript(this.Page, "/portals/_default/skins/multifunction/js/ob/orangebox.min.js");
         }
     }
-    public class Popupskin : SkinBase { }
-    public class Edit : SkinBase { }
-    public class TwoColumn : SkinBase { }
-    public class Home : SkinBase { }
+    public partial class Popupskin : SkinBase { }
+    public partial class Edit : SkinBase { }
+    public partial class TwoColumn : SkinBase { }
+    public partial class Home : SkinBase { }
 } 

@@ -3,7 +3,7 @@ namespace Com.Sysato.MultiFunction
     /// <summary>
     /// Carries only the base scripts.
     /// </summary>
-    public class TwoColumn : SkinBase
+    public partial class TwoColumn : SkinBase
     {
     }
 }
