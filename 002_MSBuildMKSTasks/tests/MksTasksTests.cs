@@ -34,7 +34,14 @@ namespace MSBuild.MKS.Tasks.Tests
         public void Dispose()
         {
             Directory.SetCurrentDirectory(previousFolder);
-            Directory.Delete(work, true);
+            try
+            {
+                Directory.Delete(work, true);
+            }
+            catch (IOException)
+            {
+                // The client that the timeout test left running may still be writing there.
+            }
         }
 
         [Fact]
