@@ -133,9 +133,12 @@ static class Program
         return package;
     }
 
-    static XElement Member(XElement repository, string file) =>
-        repository.Elements("member").SingleOrDefault(m => m.Attribute("path").Value == Path.GetFullPath(file))
-        ?? throw new InvalidOperationException($"{file} is not a member");
+    static XElement Member(XElement repository, string file)
+    {
+        var path = Path.GetFullPath(file);
+        return repository.Elements("member").SingleOrDefault(m => m.Attribute("path").Value == path)
+               ?? throw new InvalidOperationException($"{file} is not a member");
+    }
 
     static XElement Latest(XElement member) => member.Elements("revision").Last();
 
