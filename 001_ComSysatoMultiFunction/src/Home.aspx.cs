@@ -5,10 +5,11 @@ namespace Com.Sysato.MultiFunction {
     /// <summary>
     /// Layout for the home page; inherits all rendering from the platform's Skin base class.
     /// </summary>
-    public class Home : Skin
+    public partial class Home : SkinBase
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
         }
     }
 }

@@ -5,10 +5,11 @@ namespace Com.Sysato.MultiFunction {
     /// <summary>
     /// Layout for two-column pages; inherits all rendering from the platform's Skin base class.
     /// </summary>
-    public class TwoColumn : Skin
+    public partial class TwoColumn : SkinBase
     {
         protected void Page_Load(object sender, EventArgs e)
         {
+            base.Page_Load(sender, e);
         }
     }
 }

@@ -6,7 +6,7 @@ namespace MSBuild.MKS.Tasks
 {
     /// <summary>
     /// Connects the client in batch mode. The password goes on the command line, and only the
-    /// timeout message masks it.
+    /// timeout and failure messages mask it.
     /// </summary>
     public class Connect : Task
     {

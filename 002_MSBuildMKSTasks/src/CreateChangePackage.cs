@@ -41,8 +41,6 @@ namespace MSBuild.MKS.Tasks
                                     };
                 commands.CreateChangePackage();
 
-                // This may be the literal "Unknown" when the response lacks a resultant item, and
-                // the task still succeeds.
                 ChangePackageID = commands.ChangePackageID;
 
                 return true;

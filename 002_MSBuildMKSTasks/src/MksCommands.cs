@@ -62,9 +62,7 @@ namespace MSBuild.MKS.Tasks
         public void Add(string file)
         {
             var proc = GetSiCommand();
-            // ChangePackageID and the file path are not quoted here, so a path with spaces splits
-            // into separate arguments.
-            proc.StartInfo.Arguments = string.Format("add --retainWorkingFile --saveTimestamp --changePackageId={0} --description=\"{1}\" --xmlapi {2}", ChangePackageID, EscapeQuoted(CheckinComments), file);
+            proc.StartInfo.Arguments = string.Format("add --retainWorkingFile --saveTimestamp --changePackageId=\"{0}\" --description=\"{1}\" --xmlapi \"{2}\"", EscapeQuoted(ChangePackageID), EscapeQuoted(CheckinComments), EscapeQuoted(file));
 
             var result = RunProc(proc, ParseAddResult);
             Log.LogMessage(MessageImportance.Normal, result);
@@ -75,7 +73,7 @@ namespace MSBuild.MKS.Tasks
             var proc = GetSiCommand();
             // --checkinUnchanged makes unchanged files get a new revision too. --nocloseCP keeps
             // the package open for more check-ins.
-            proc.StartInfo.Arguments = string.Format("ci --nodefer --nobranch --changePackageId=\"{0}\" --checkinUnchanged --nocloseCP --description=\"{1}\" --xmlapi {2}", EscapeQuoted(ChangePackageID), EscapeQuoted(CheckinComments), file);
+            proc.StartInfo.Arguments = string.Format("ci --nodefer --nobranch --changePackageId=\"{0}\" --checkinUnchanged --nocloseCP --description=\"{1}\" --xmlapi \"{2}\"", EscapeQuoted(ChangePackageID), EscapeQuoted(CheckinComments), EscapeQuoted(file));
 
             var result = RunProc(proc, ParseCheckinResult);
             Log.LogMessage(MessageImportance.Normal, result);
@@ -86,7 +84,7 @@ namespace MSBuild.MKS.Tasks
             var proc = GetSiCommand();
             // --nooverwritechanged keeps local edits intact rather than replacing them with the
             // server copy.
-            proc.StartInfo.Arguments = string.Format("co --changePackageId=\"{0}\" --nomerge --nooverwritechanged --xmlapi {1}", EscapeQuoted(ChangePackageID), file);
+            proc.StartInfo.Arguments = string.Format("co --changePackageId=\"{0}\" --nomerge --nooverwritechanged --xmlapi \"{1}\"", EscapeQuoted(ChangePackageID), EscapeQuoted(file));
 
             var result = RunProc(proc, ParseCheckoutResult);
             Log.LogMessage(MessageImportance.Normal, result);
@@ -139,8 +137,6 @@ namespace MSBuild.MKS.Tasks
             var proc = GetSiCommand();
             proc.StartInfo.Arguments = string.Format("createcp --description=\"{0}\" --issueId={1} --summary=\"{2}\" --xmlapi", EscapeQuoted(ChangePackageDescription), TaskID, EscapeQuoted(ChangePackageSummary));
 
-            // The ID from GetChangePackageId can be "Unknown". Later commands would then use it as
-            // a real package ID.
             ChangePackageID = RunProc(proc, GetChangePackageId);
             Log.LogMessage(MessageImportance.Normal, string.Format("Create Change Package: {0}", ChangePackageID));
         }
@@ -178,8 +174,7 @@ namespace MSBuild.MKS.Tasks
                 return cpID;
             }
 
-            // A missing node does not throw. Callers get a placeholder and no error.
-            return "Unknown";
+            throw new MksCommandResponseParseException("The response names no resultant change package.");
         }
 
         #endregion
@@ -338,8 +333,8 @@ namespace MSBuild.MKS.Tasks
         }
 
         /// <summary>
-        /// The default timeout is 10000 ms. The exit code is never checked, so a failing command
-        /// counts as success unless parsing fails.
+        /// The default timeout is 10000 ms. A command that exits with a code other than 0 fails
+        /// with MksCommandException.
         /// </summary>
         private static string RunProc(Process proc, int timeout = 10000)
         {
@@ -350,7 +345,12 @@ namespace MSBuild.MKS.Tasks
             var exited = proc.WaitForExit(timeout);
             if (!exited)
             {
+                proc.Kill();
                 throw new TaskTimeoutException(string.Format("Task Timed Out. Task Info: {0} {1}", proc.StartInfo.FileName, HidePassword(proc.StartInfo.Arguments)));
+            }
+            if (proc.ExitCode != 0)
+            {
+                throw new MksCommandException(string.Format("Task Failed with exit code {0}. Task Info: {1} {2}", proc.ExitCode, proc.StartInfo.FileName, HidePassword(proc.StartInfo.Arguments)));
             }
             var result = outputReader.Result;
             return result;

@@ -34,14 +34,7 @@ namespace MSBuild.MKS.Tasks.Tests
         public void Dispose()
         {
             Directory.SetCurrentDirectory(previousFolder);
-            try
-            {
-                Directory.Delete(work, true);
-            }
-            catch (IOException)
-            {
-                // The client that the timeout test left running may still be writing there.
-            }
+            Directory.Delete(work, true);
         }
 
         [Fact]
@@ -52,6 +45,7 @@ namespace MSBuild.MKS.Tasks.Tests
             Assert.Contains("Connected to mks.test:7001 as builder", engine.Messages);
             Assert.Contains("Disconnected from mks.test:7001", engine.Messages);
             Assert.False(Run(NewPackageTask()));
+            Assert.False(Run(new Disconnect()));
 
             Connect();
             Assert.True(Run(new Exit()));
@@ -70,27 +64,27 @@ namespace MSBuild.MKS.Tasks.Tests
         [Fact]
         public void CheckoutLocksTheMembersToThePackage()
         {
-            var package = Import("a.txt");
-            Assert.True(Run(new Checkout { ChangePackageID = package, Files = Items("a.txt") }));
-            Assert.Contains($"Check Out: a.txt. MKS Response: Checked out revision 1.1, locked by {package}", engine.Messages);
+            var package = Import("a b.txt");
+            Assert.True(Run(new Checkout { ChangePackageID = package, Files = Items("a b.txt") }));
+            Assert.Contains($"Check Out: a b.txt. MKS Response: Checked out revision 1.1, locked by {package}", engine.Messages);
 
-            Assert.False(Run(new Checkout { ChangePackageID = NewPackage(), Files = Items("a.txt") }));
+            Assert.False(Run(new Checkout { ChangePackageID = NewPackage(), Files = Items("a b.txt") }));
         }
 
         [Fact]
         public void CheckinGivesANewRevision()
         {
-            var package = Import("a.txt");
-            Assert.True(Run(new Checkin { ChangePackageID = package, CheckinComments = "c", Files = Items("a.txt") }));
-            Assert.Contains("Check In: a.txt. MKS Response: Checked in revision 1.2", engine.Messages);
+            var package = Import("a b.txt");
+            Assert.True(Run(new Checkin { ChangePackageID = package, CheckinComments = "c", Files = Items("a b.txt") }));
+            Assert.Contains("Check In: a b.txt. MKS Response: Checked in revision 1.2", engine.Messages);
         }
 
         [Fact]
         public void AddMakesMembersOfTwoFiles()
         {
-            Import("a.txt", "b.txt");
+            Import("a.txt", "b c.txt");
             Assert.Contains($"Add Item: a.txt added to {Path.GetFullPath("a.txt")}", engine.Messages);
-            Assert.Contains($"Add Item: b.txt added to {Path.GetFullPath("b.txt")}", engine.Messages);
+            Assert.Contains($"Add Item: b c.txt added to {Path.GetFullPath("b c.txt")}", engine.Messages);
         }
 
         [Fact]
@@ -117,12 +111,12 @@ namespace MSBuild.MKS.Tasks.Tests
         }
 
         [Fact]
-        public void ACommandOnAClosedPackageFailsThroughTheParseException()
+        public void ACommandOnAClosedPackageFailsThroughItsExitCode()
         {
             var package = Import("a.txt");
             Assert.True(Run(new CloseChangePackage { ChangePackageID = package }));
             Assert.False(Run(new Checkin { ChangePackageID = package, CheckinComments = "c", Files = Items("a.txt") }));
-            Assert.Contains("Exception during Checkin procedure: MksCommandResponseParseException", engine.Errors);
+            Assert.Contains("Exception during Checkin procedure: MksCommandException", engine.Errors);
         }
 
         [Fact]
