@@ -1,9 +1,8 @@
 using System;
-using DotNetNuke.UI.Skins;
 
 namespace Com.Sysato.MultiFunction {
     /// <summary>
-    /// Layout for editing pages; inherits all rendering from the platform's Skin base class.
+    /// Layout for editing pages; SkinBase's Page_Load adds jQuery and the lightbox.
     /// </summary>
     public partial class Edit : SkinBase
     {
