@@ -38,9 +38,9 @@ namespace MSBuild.MKS.Tasks
 
                 // Processing stops at the first failing file. Files added before it are not rolled
                 // back.
-                foreach (var t in Files)
+                foreach (var file in Files)
                 {
-                    commands.Add(t.ItemSpec);
+                    commands.Add(file.ItemSpec);
                 }
 
                 return true;

@@ -37,9 +37,9 @@ namespace MSBuild.MKS.Tasks
                                             };
                 // Each file is its own client call. Files processed before a failure remain
                 // checked in.
-                foreach (var t in Files)
+                foreach (var file in Files)
                 {
-                    commands.Checkin(t.ItemSpec);
+                    commands.Checkin(file.ItemSpec);
                 }
 
                 return true;

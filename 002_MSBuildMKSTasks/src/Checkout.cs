@@ -32,9 +32,9 @@ namespace MSBuild.MKS.Tasks
                                    };
                 // A failure on one file stops the loop. Files already checked out stay checked
                 // out.
-                foreach (var t in Files)
+                foreach (var file in Files)
                 {
-                    commands.Checkout(t.ItemSpec);
+                    commands.Checkout(file.ItemSpec);
                 }
 
                 return true;

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Build.Framework;
 using Microsoft.Build.Utilities;
@@ -54,18 +53,17 @@ namespace MSBuild.MKS.Tasks
         {
             // The comparison is ordinal and case-sensitive on ItemSpec. For example, "a.cs" counts
             // as new when OriginalFiles holds "A.cs".
-            var excludedFiles = Files.Where(x => !IsInOriginalSet(x.ItemSpec));
+            var newFiles = Files.Where(x => !IsInOriginalSet(x.ItemSpec));
 
             // The query is lazy and this line enumerates it, so ToArray below runs the filter a
             // second time.
-            if (excludedFiles.Count() > 0)
+            if (newFiles.Count() > 0)
             {
-                NewFiles = excludedFiles.ToArray();
+                NewFiles = newFiles.ToArray();
             }
             else
             {
-                var emptySet = new List<ITaskItem>();
-                NewFiles = emptySet.ToArray();
+                NewFiles = new ITaskItem[0];
             }
         }
 
@@ -77,8 +75,7 @@ namespace MSBuild.MKS.Tasks
         {
             // This is a linear scan for each file, so the whole task costs Files × OriginalFiles
             // comparisons.
-            var results = OriginalFiles.Where(x => x.ItemSpec == itemSpec);
-            return results.Count() > 0;
+            return OriginalFiles.Where(x => x.ItemSpec == itemSpec).Count() > 0;
         }
 
         #endregion
