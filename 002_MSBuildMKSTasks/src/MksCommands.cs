@@ -116,7 +116,7 @@ namespace MSBuild.MKS.Tasks
         public void Disconnect()
         {
             var proc = GetSiCommand();
-            proc.StartInfo.Arguments = string.Format("disconnect --batch");
+            proc.StartInfo.Arguments = "disconnect --batch";
 
             var result = RunProc(proc);
             Log.LogMessage(MessageImportance.Normal, result);
@@ -126,7 +126,7 @@ namespace MSBuild.MKS.Tasks
         {
             var proc = GetSiCommand();
             // --abort ends the client even if other operations are in progress.
-            proc.StartInfo.Arguments = string.Format("exit --batch --shutdown --abort");
+            proc.StartInfo.Arguments = "exit --batch --shutdown --abort";
 
             var result = RunProc(proc);
             Log.LogMessage(MessageImportance.Normal, result);
@@ -170,8 +170,7 @@ namespace MSBuild.MKS.Tasks
 
             if (xmlNode != null)
             {
-                var cpID = xmlNode.Value;
-                return cpID;
+                return xmlNode.Value;
             }
 
             throw new MksCommandResponseParseException("The response names no resultant change package.");
@@ -185,7 +184,7 @@ namespace MSBuild.MKS.Tasks
         {
             // Output is redirected but standard error is not. si.exe is found through the working
             // directory or PATH.
-            var proc = new Process
+            return new Process
                             {
                                 StartInfo = new ProcessStartInfo
                                                 {
@@ -195,7 +194,6 @@ namespace MSBuild.MKS.Tasks
                                                     RedirectStandardOutput = true
                                                 }
                             };
-            return proc;
         }
 
         /// <summary>
@@ -352,8 +350,7 @@ namespace MSBuild.MKS.Tasks
             {
                 throw new MksCommandException(string.Format("Task Failed with exit code {0}. Task Info: {1} {2}", proc.ExitCode, proc.StartInfo.FileName, HidePassword(proc.StartInfo.Arguments)));
             }
-            var result = outputReader.Result;
-            return result;
+            return outputReader.Result;
         }
 
         private static string RunProc(Process proc, Func<string, string> resultHandler)
@@ -362,8 +359,7 @@ namespace MSBuild.MKS.Tasks
             var result = RunProc(proc);
             try
             {
-                var output = resultHandler(result);
-                return output;
+                return resultHandler(result);
             }
             catch (Exception)
             {
